@@ -130,14 +130,14 @@ namespace VAJSOutput
             {
                 string button = (string)invoke.s;
                 // Only the first byte decides the branch. Non-ASCII characters become "?" (63) and
-                // so count as regular buttons.
+                // so go to the POV branch.
                 byte[] bytes = System.Text.Encoding.ASCII.GetBytes(button);
                 byte first = bytes[0];
 
-                // Any string whose first byte is below 97 (ASCII "a"), such as an uppercase letter
-                // or a digit, is sent as a regular button. Lowercase starts go to the POV branch.
+                // Any string whose first byte is above 90 (ASCII "Z"), such as a lowercase letter,
+                // is sent as a regular button. Uppercase starts and digits go to the POV branch.
                 // An empty string makes bytes[0] throw, which is reported as error -3.
-                if (first < 97)
+                if (first > 90)
                 {
                     // binary value of "Z" is 90, therefore "a" > 90 (send as a regular button)
                     // regular x360 buttons
@@ -189,11 +189,9 @@ namespace VAJSOutput
         /// <param name="invoke">The delegation object.</param>
         private static void PressPOVSub(dynamic invoke)
         {
-            // The cast is outside the try block, so a non-integer n throws to the caller instead
-            // of being reported as error -7.
-            int degrees = (int)invoke.n;
             try
             {
+                int degrees = (int)invoke.n;
                 _joystick.SetDiscPov(degrees, (uint)invoke.device, 1);
                 Thread.Sleep(50);
                 // Setting -1 returns the hat to centre after the 50 ms hold.
