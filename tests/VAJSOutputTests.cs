@@ -26,20 +26,74 @@ public class VAJSOutputTests
     }
 
     [Fact]
+    public void InitializeReportsAHeldOrMissingDevice()
+    {
+        Run("Initialize iDevice=2 buttons=a axis=x");
+        string held = Run("Initialize iDevice=2 buttons=b axis=y");
+        string missing = Run("Initialize iDevice=17 buttons=a axis=x", "MiscAction a=quit device=2");
+        Assert.Contains("error(-2)", held);
+        Assert.Contains("warning(Unable to send inputs to games unless you configure A button.)", held);
+        Assert.Contains("warning(Unable to send inputs to games unless you configure X axis.)", held);
+        Assert.DoesNotContain("create(", held);
+        Assert.Contains("error(Configured vJoy device (#17) doesn't exist or is in use.)", missing);
+    }
+
+    [Fact]
+    public void OutputCallbackLogs()
+    {
+        string printed = Run("Initialize iDevice=1 buttons=a axis=x", "Output", "MiscAction a=quit device=1");
+        Assert.Contains("log(Hello, world!, 100)", printed);
+    }
+
+    [Fact]
     public void PressButtonPressesRegularButtonsAndPadsPovNames()
     {
         string printed = Run("Initialize iDevice=1 buttons=a axis=x",
-            "PressButton s=a n=3 device=1", "PressButton s=POVU n=5 device=1", "PressButton s= n=3 device=1",
+            "PressButton s=a n=3 device=1", "PressButton s=POVU n=5 device=1", "PressButton s=POVU n=4 device=1",
+            "PressButton s= n=3 device=1",
             "MiscAction a=quit device=1");
         Assert.Contains("button 3 = True\nvJoy device 1: button 3 = False", printed);
         Assert.Contains("discrete POV 1 = 5000\nvJoy device 1: discrete POV 1 = 5005", printed);
+        Assert.Contains("discrete POV 1 = 4\nvJoy device 1: discrete POV 1 = 9", printed);
         Assert.Contains("error(-3, ", printed);
     }
 
     [Fact]
-    public void PressPovReportsABadPositionAsError7()
+    public void PressPovSetsThePositionThenCentresOrReportsError7()
     {
-        string printed = Run("Initialize iDevice=1 buttons=a axis=x", "PressPOV n=abc device=1", "MiscAction a=quit device=1");
+        string printed = Run("Initialize iDevice=1 buttons=a axis=x", "PressPOV n=2 device=1", "PressPOV n=abc device=1",
+            "MiscAction a=quit device=1");
+        Assert.Contains("discrete POV 1 = 2\nvJoy device 1: discrete POV 1 = -1", printed);
         Assert.Contains("error(-7, ", printed);
+    }
+
+    [Fact]
+    public void SetAxisScalesThePercentageOntoTheAxisRange()
+    {
+        string printed = Run("Initialize iDevice=1 buttons=a axis=x", "SetAxis v=50 n=48 scale=1 device=1",
+            "SetAxis v=-50 n=49 scale=1 device=1", "SetAxis v=50 n=50 scale=0 device=1", "SetAxis v=50 n=3 scale=1 device=0",
+            "MiscAction a=quit device=1");
+        Assert.Contains("vJoy device 1: axis 48 = 16384", printed);
+        Assert.DoesNotContain("axis 49", printed);
+        Assert.Contains("error(-123, ", printed);
+        Assert.Contains("BEWARE", printed);
+        Assert.DoesNotContain("vJoy device 0", printed);
+    }
+
+    [Fact]
+    public void MiscActionQuitFreesTheDeviceForANewInitialize()
+    {
+        Run("Initialize iDevice=1 buttons=a axis=x");
+        Assert.Equal("", Run("MiscAction a=other device=1"));
+        string quit = Run("MiscAction a=quit device=1");
+        Assert.Contains("vJoy device 1: relinquished", quit);
+        Assert.Contains("destroy()", quit);
+        Assert.Contains("vJoy device 1: acquired", Run("Initialize iDevice=1 buttons=a axis=x", "MiscAction a=quit device=1"));
+    }
+
+    [Fact]
+    public void ResetVjdResetsTheDeviceWithoutAnAcquire()
+    {
+        Assert.Equal("vJoy device 1: reset\n", Run("ResetVJD iDevice=1"));
     }
 }
