@@ -16,10 +16,16 @@ public class VAJSOutputTests
         return printed.ToString();
     }
 
+    // Runs the lines between an Initialize of device 1, with a and x configured, and its quit.
+    private static string RunOnDevice1(params string[] lines)
+    {
+        return Run(["Initialize iDevice=1 buttons=a axis=x", .. lines, "MiscAction a=quit device=1"]);
+    }
+
     [Fact]
     public void InitializeAcquiresTheDeviceAndCreatesTheOutput()
     {
-        string printed = Run("Initialize iDevice=1 buttons=a axis=x", "MiscAction a=quit device=1");
+        string printed = RunOnDevice1();
         Assert.Contains("vJoy device 1: acquired", printed);
         Assert.Contains("create(System.Action)", printed);
         Assert.DoesNotContain("warning(", printed);
@@ -41,17 +47,15 @@ public class VAJSOutputTests
     [Fact]
     public void OutputCallbackLogs()
     {
-        string printed = Run("Initialize iDevice=1 buttons=a axis=x", "Output", "MiscAction a=quit device=1");
+        string printed = RunOnDevice1("Output");
         Assert.Contains("log(Hello, world!, 100)", printed);
     }
 
     [Fact]
     public void PressButtonPressesRegularButtonsAndPadsPovNames()
     {
-        string printed = Run("Initialize iDevice=1 buttons=a axis=x",
-            "PressButton s=a n=3 device=1", "PressButton s=POVU n=5 device=1", "PressButton s=POVU n=4 device=1",
-            "PressButton s= n=3 device=1",
-            "MiscAction a=quit device=1");
+        string printed = RunOnDevice1("PressButton s=a n=3 device=1", "PressButton s=POVU n=5 device=1",
+            "PressButton s=POVU n=4 device=1", "PressButton s= n=3 device=1");
         Assert.Contains("button 3 = True\nvJoy device 1: button 3 = False", printed);
         Assert.Contains("discrete POV 1 = 5000\nvJoy device 1: discrete POV 1 = 5005", printed);
         Assert.Contains("discrete POV 1 = 4\nvJoy device 1: discrete POV 1 = 9", printed);
@@ -61,8 +65,7 @@ public class VAJSOutputTests
     [Fact]
     public void PressPovSetsThePositionThenCentresOrReportsError7()
     {
-        string printed = Run("Initialize iDevice=1 buttons=a axis=x", "PressPOV n=2 device=1", "PressPOV n=abc device=1",
-            "MiscAction a=quit device=1");
+        string printed = RunOnDevice1("PressPOV n=2 device=1", "PressPOV n=abc device=1");
         Assert.Contains("discrete POV 1 = 2\nvJoy device 1: discrete POV 1 = -1", printed);
         Assert.Contains("error(-7, ", printed);
     }
@@ -70,9 +73,8 @@ public class VAJSOutputTests
     [Fact]
     public void SetAxisScalesThePercentageOntoTheAxisRange()
     {
-        string printed = Run("Initialize iDevice=1 buttons=a axis=x", "SetAxis v=50 n=48 scale=1 device=1",
-            "SetAxis v=-50 n=49 scale=1 device=1", "SetAxis v=50 n=50 scale=0 device=1", "SetAxis v=50 n=3 scale=1 device=0",
-            "MiscAction a=quit device=1");
+        string printed = RunOnDevice1("SetAxis v=50 n=48 scale=1 device=1", "SetAxis v=-50 n=49 scale=1 device=1",
+            "SetAxis v=50 n=50 scale=0 device=1", "SetAxis v=50 n=3 scale=1 device=0");
         Assert.Contains("vJoy device 1: axis 48 = 16384", printed);
         Assert.DoesNotContain("axis 49", printed);
         Assert.Contains("error(-123, ", printed);
@@ -88,7 +90,7 @@ public class VAJSOutputTests
         string quit = Run("MiscAction a=quit device=1");
         Assert.Contains("vJoy device 1: relinquished", quit);
         Assert.Contains("destroy()", quit);
-        Assert.Contains("vJoy device 1: acquired", Run("Initialize iDevice=1 buttons=a axis=x", "MiscAction a=quit device=1"));
+        Assert.Contains("vJoy device 1: acquired", RunOnDevice1());
     }
 
     [Fact]
