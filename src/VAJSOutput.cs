@@ -8,8 +8,8 @@ namespace VAJSOutput
     {
         /// <summary>
         /// This one instance is shared by every static method. It is set only by InitializeSub and
-        /// disposed by the "quit" action, so each command method needs Initialize to have run
-        /// first.
+        /// disposed by the "quit" action or the next Initialize, so each command method needs
+        /// Initialize to have run first.
         /// </summary>
         private static vJoy _joystick;
 
@@ -46,6 +46,7 @@ namespace VAJSOutput
             try
             {
                 status.log("Initializing vJoy device.", 9);
+                _joystick?.Dispose();
                 _joystick = new vJoy();
                 bool acquired = false;
 
@@ -153,15 +154,14 @@ namespace VAJSOutput
                     // membutton? try to send as POV
                     // padded
                     int padded = invoke.n;
-                    // Odd n values are multiplied by 1000, so n = 5 is pressed as 5000 and
-                    // released as 5005. Even n values pass unchanged, so n = 4 is pressed as 4 and
-                    // released as 9.
+                    // Odd n values are multiplied by 1000, so n = 5 is pressed as 5000. Even n
+                    // values pass unchanged. Either way the hat is released to centre (-1).
                     if (padded % 2 == 1)
                     {
-                        padded *= 1000; // e.g. 5 -> 5000 pressed, 5005 released
+                        padded *= 1000; // e.g. 5 -> 5000 pressed
                     }
                     // released
-                    int released = padded + 5;
+                    int released = -1;
                     _joystick.SetDiscPov(padded, (uint)invoke.device, 1);
                     Thread.Sleep(50);
                     _joystick.SetDiscPov(released, (uint)invoke.device, 1);
@@ -274,11 +274,11 @@ namespace VAJSOutput
                 }
                 else
                 {
-                    // This maps a percentage onto the driver range. For v = 50 and scale = 1 the
-                    // result is MAX_AXIS * 50 / 100, which is half of MAX_AXIS. Integer division
-                    // truncates at each step. A scale of 0 throws DivideByZeroException, which is
-                    // caught below as error -123.
-                    value = VJoyNativeMethods.MAX_AXIS * value / 100 / scale;
+                    // This maps a percentage from -100 to 100 onto the driver range: 0 is the
+                    // centre, half of MAX_AXIS, and v = 50 with scale = 1 gives three quarters of
+                    // MAX_AXIS. Integer division truncates at each step. A scale of 0 throws
+                    // DivideByZeroException, which is caught below as error -123.
+                    value = (VJoyNativeMethods.MAX_AXIS * value / 100 / scale + VJoyNativeMethods.MAX_AXIS) / 2;
 
                     // Check that value is between minimum and maximum
                     if (((int)VJoyNativeMethods.MIN_AXIS <= value) && (value <= (int)VJoyNativeMethods.MAX_AXIS))

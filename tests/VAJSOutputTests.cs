@@ -34,9 +34,14 @@ public class VAJSOutputTests
     [Fact]
     public void InitializeReportsAHeldOrMissingDevice()
     {
-        Run("Initialize iDevice=2 buttons=a axis=x");
-        string held = Run("Initialize iDevice=2 buttons=b axis=y");
-        string missing = Run("Initialize iDevice=17 buttons=a axis=x", "MiscAction a=quit device=2");
+        string held;
+        // Another program holds device 2.
+        using (var other = new vJoyInterfaceWrap.vJoy())
+        {
+            other.AcquireVJD(2);
+            held = Run("Initialize iDevice=2 buttons=b axis=y");
+        }
+        string missing = Run("Initialize iDevice=17 buttons=a axis=x");
         Assert.Contains("error(-2)", held);
         Assert.Contains("warning(Unable to send inputs to games unless you configure A button.)", held);
         Assert.Contains("warning(Unable to send inputs to games unless you configure X axis.)", held);
@@ -57,8 +62,8 @@ public class VAJSOutputTests
         string printed = RunOnDevice1("PressButton s=a n=3 device=1", "PressButton s=POVU n=5 device=1",
             "PressButton s=POVU n=4 device=1", "PressButton s= n=3 device=1");
         Assert.Contains("button 3 = True\nvJoy device 1: button 3 = False", printed);
-        Assert.Contains("discrete POV 1 = 5000\nvJoy device 1: discrete POV 1 = 5005", printed);
-        Assert.Contains("discrete POV 1 = 4\nvJoy device 1: discrete POV 1 = 9", printed);
+        Assert.Contains("discrete POV 1 = 5000\nvJoy device 1: discrete POV 1 = -1", printed);
+        Assert.Contains("discrete POV 1 = 4\nvJoy device 1: discrete POV 1 = -1", printed);
         Assert.Contains("error(-3, ", printed);
     }
 
@@ -74,9 +79,10 @@ public class VAJSOutputTests
     public void SetAxisScalesThePercentageOntoTheAxisRange()
     {
         string printed = RunOnDevice1("SetAxis v=50 n=48 scale=1 device=1", "SetAxis v=-50 n=49 scale=1 device=1",
-            "SetAxis v=50 n=50 scale=0 device=1", "SetAxis v=50 n=3 scale=1 device=0");
-        Assert.Contains("vJoy device 1: axis 48 = 16384", printed);
-        Assert.DoesNotContain("axis 49", printed);
+            "SetAxis v=150 n=51 scale=1 device=1", "SetAxis v=50 n=50 scale=0 device=1", "SetAxis v=50 n=3 scale=1 device=0");
+        Assert.Contains("vJoy device 1: axis 48 = 24576", printed);
+        Assert.Contains("vJoy device 1: axis 49 = 8192", printed);
+        Assert.DoesNotContain("axis 51", printed);
         Assert.Contains("error(-123, ", printed);
         Assert.Contains("BEWARE", printed);
         Assert.DoesNotContain("vJoy device 0", printed);
