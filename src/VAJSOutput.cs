@@ -85,7 +85,7 @@ namespace VAJSOutput
                     }));
                 }
             }
-            catch (vJoyInterfaceWrap.vJoy.NoFreeDeviceException nfde)
+            catch (vJoyInterfaceWrap.vJoy.NoFreeDeviceException)
             {
                 // The device number is reported here because the wrapper raises this exception
                 // when the device cannot be claimed.
