@@ -281,7 +281,7 @@ namespace VAJSOutput
                     value = (VJoyNativeMethods.MAX_AXIS * value / 100 / scale + VJoyNativeMethods.MAX_AXIS) / 2;
 
                     // Check that value is between minimum and maximum
-                    if (((int)VJoyNativeMethods.MIN_AXIS <= value) && (value <= (int)VJoyNativeMethods.MAX_AXIS))
+                    if ((VJoyNativeMethods.MIN_AXIS <= value) && (value <= VJoyNativeMethods.MAX_AXIS))
                     {
                         _joystick.SetAxis(value, (uint)invoke.device, id);
                     }
