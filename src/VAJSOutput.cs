@@ -160,11 +160,9 @@ namespace VAJSOutput
                     {
                         padded *= 1000; // e.g. 5 -> 5000 pressed
                     }
-                    // released
-                    int released = -1;
                     _joystick.SetDiscPov(padded, (uint)invoke.device, 1);
                     Thread.Sleep(50);
-                    _joystick.SetDiscPov(released, (uint)invoke.device, 1);
+                    _joystick.SetDiscPov(-1, (uint)invoke.device, 1);
                 }
             }
             catch (Exception ex)
